@@ -267,9 +267,7 @@ namespace UnityEngine
     /// <summary>Seeded once, so runs repeat.</summary>
     public static class Random
     {
-        private static System.Random s_Random = new System.Random(12345);
-
-        public static void InitState(int seed) => s_Random = new System.Random(seed);
+        private static readonly System.Random s_Random = new System.Random(12345);
 
         /// <summary>Inclusive of both ends.</summary>
         public static float Range(float minInclusive, float maxInclusive)

@@ -44,11 +44,21 @@ internal static class Play
         }
     }
 
+    public static void KidsAway()
+    {
+        foreach (KidController kid in All<KidController>())
+        {
+            kid.Agent.Warp(new Vector3(-7.5f, 0f, 4.5f));
+        }
+    }
+
     /// <summary>A loose or held part's root, as it lies in the scene.</summary>
     public static CostumePart LooseMask => Engine.LiveObjects.First(go => go.name == "dragon Mask" && go.transform.parent == null).GetComponent<CostumePart>();
 
+    /// <summary>Sends the kids to a far corner, then puts the first one in front of the player.</summary>
     public static KidController KidInFrontOfPlayer(float distance)
     {
+        KidsAway();
         KidController kid = All<KidController>()[0];
         kid.Agent.Warp(Player.position + Player.forward * distance);
         kid.ChangeState(new KidWaitState(kid));
