@@ -151,12 +151,12 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool live;
 
-        public GameObject(string name, params Type[] components)
+        public GameObject(string name, params Type[] componentTypes)
         {
             this.name = name;
-            Type transformType = components.FirstOrDefault(typeof(Transform).IsAssignableFrom) ?? typeof(Transform);
+            Type transformType = componentTypes.FirstOrDefault(typeof(Transform).IsAssignableFrom) ?? typeof(Transform);
             Attach((Component)Activator.CreateInstance(transformType, true));
-            foreach (Type t in components.Where(t => !typeof(Transform).IsAssignableFrom(t)))
+            foreach (Type t in componentTypes.Where(t => !typeof(Transform).IsAssignableFrom(t)))
             {
                 AddComponent(t);
             }
@@ -201,7 +201,7 @@ namespace UnityEngine
         /// </summary>
         public GameObject AsPrefab()
         {
-            Engine.Unlive(this);
+            Engine.SetLive(this, false);
             return this;
         }
     }
