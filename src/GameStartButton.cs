@@ -33,6 +33,7 @@ public class GameStartButton : MonoBehaviour
 
 
         levelManager.OnLevelStart += OnLevelStart;
+        levelManager.OnLevelEnd += OnLevelEnd;
 
         ShowPrompt(true);
     }
@@ -80,6 +81,7 @@ public class GameStartButton : MonoBehaviour
         if (levelManager != null)
         {
             levelManager.OnLevelStart -= OnLevelStart;
+            levelManager.OnLevelEnd -= OnLevelEnd;
         }
     }
 }

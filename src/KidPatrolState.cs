@@ -82,6 +82,7 @@ public class KidPatrolState : IKidState
         // Clearing the old path first gives the new destination a fresh request instead of a
         // partial one.
         m_Kid.Agent.ResetPath();
+        m_StuckTimer = 0f;
         TrySetNextDestination();
     }
 

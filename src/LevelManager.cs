@@ -97,6 +97,8 @@ public class LevelManager: MonoBehaviour {
         // Task.Delay continues on Unity's synchronization context, so LoadScene runs on the main
         // thread. 2 seconds gives 2000 ms.
         await Task.Delay(Mathf.RoundToInt(1000 * seconds));
+        // A reload that came first has destroyed this manager; its pending reload is dropped.
+        if (this == null) return;
         
         string activeSceneName = SceneManager.GetActiveScene().name;
         SceneManager.LoadScene(activeSceneName);

@@ -16,9 +16,8 @@ public class RandomPatrolStrategy : IPatrolStrategy
 
     public Vector3 GetNextPosition(Vector3 fromPosition)
     {
-        // The sample result is ignored; if sampling fails navHit.position is whatever the default
-        // hit holds.
-        NavMesh.SamplePosition(Random.insideUnitSphere * m_Radius + fromPosition, out NavMeshHit navHit, m_Radius, NavMesh.AllAreas);
-        return navHit.position;
+        // If sampling fails the kid stays where it is.
+        return NavMesh.SamplePosition(Random.insideUnitSphere * m_Radius + fromPosition, out NavMeshHit navHit, m_Radius, NavMesh.AllAreas)
+            ? navHit.position : fromPosition;
     }
 }

@@ -69,8 +69,8 @@ public class ScriptCueView : MonoBehaviour
         float barX = _laneX - (_laneWidth * 0.5f);
 
         barRect.anchoredPosition = new Vector2(barX, yBottom);
-        // This sets the full lane width each frame, replacing the padded width from ApplyWidth.
-        barRect.sizeDelta = new Vector2(_laneWidth, height);
+        // The width stays the padded one from ApplyWidth; only the height changes each frame.
+        barRect.sizeDelta = new Vector2(barRect.sizeDelta.x, height);
 
         // --- Icon pin at the moment of entrance: bottom of bar (yEnd when moving up)
         if (iconRect != null)
@@ -91,9 +91,9 @@ public class ScriptCueView : MonoBehaviour
             // Pivot terms turn edge limits into anchored positions for any icon pivot.
             float minPinY = barBottomY + padY + (pivotY) * iconH;
 
-            // Max favours the upper limit, keeping the icon below the top line while the bar
-            // crosses it; when the limits cross, the bottom limit wins.
-            float pinY = Mathf.Max(maxPinY, minPinY);
+            // Min keeps the icon at the bottom limit, and below the top line while the bar
+            // crosses it; when the limits cross, the top limit wins.
+            float pinY = Mathf.Min(maxPinY, minPinY);
 
             // This X replaces the one set in ApplyWidth, so the icon follows the bar.
             iconRect.anchoredPosition = new Vector2(barX, pinY);

@@ -14,7 +14,6 @@ public class TaskResolver : MonoBehaviour
     [SerializeField] private StageEntryDetector stageEntry;
     [SerializeField] private CostumeDatabase costumeDb;
 
-    [Header("Scoring")]
     private float FailThreshold
     {
         get

@@ -45,6 +45,7 @@ public class JobTests
         Assert.Equal(Bar(views[0]).anchoredPosition.x, Bar(views[1]).anchoredPosition.x);
         Assert.NotEqual(Bar(views[0]).anchoredPosition.x, Bar(views[2]).anchoredPosition.x);
         float y = Bar(views[0]).anchoredPosition.y;
+        Assert.Equal(y + 16f, ((RectTransform)Play.Child(views[0], "Icon")).anchoredPosition.y, 3);
 
         Engine.Run(4.3f);
         Assert.True(Bar(views[0]).anchoredPosition.y > y, "bars move up with show time");
@@ -202,6 +203,7 @@ public class JobTests
         Assert.Equal(new[] { "Open", "Close" }, Play.Named("Curtain").GetComponent<Animator>().Triggers);
         Assert.Empty(Play.All<ScriptCueView>());
         Assert.False(Play.Find<TaskDirector>().IsRunning);
+        Assert.True(Play.Named("Prompt").activeSelf, "the prompt shows again when the level ends");
 
         Engine.Run(2.3f);
         Assert.True(second == null, "the scene reloads 2 s after the level end");

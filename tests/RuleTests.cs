@@ -160,6 +160,27 @@ public class RuleTests
     }
 
     [Fact]
+    public void APatrollingKidStuckForTenSecondsPicksOneNewDestination()
+    {
+        Level.Load();
+        Engine.Step();
+        KidController kid = Play.All<KidController>()[0];
+        kid.ChangeState(new KidPatrolState(kid));
+        kid.Agent.isStopped = true;
+        for (int i = 0; i < 505; i++)
+        {
+            Engine.Step();
+        }
+
+        float remaining = kid.Agent.remainingDistance;
+        for (int i = 0; i < 10; i++)
+        {
+            Engine.Step();
+        }
+        Assert.Equal(remaining, kid.Agent.remainingDistance);
+    }
+
+    [Fact]
     public void PushHasACooldownAndAnimatesOnlyWhenAKidWasPushed()
     {
         Play.Start();
