@@ -49,9 +49,9 @@ public class CostumeGrabber : MonoBehaviour
 
         // Checks for null as well as the result, since a true return is not taken as proof of a
         // part.
-        if (mannequin.TryTakeTopmost(out CostumePart sakedPart) && sakedPart != null)
+        if (mannequin.TryTakeTopmost(out CostumePart takenPart) && takenPart != null)
         {
-            heldPart = sakedPart;
+            heldPart = takenPart;
             heldPart.SetHeld(holdPoint);
         }
     }

@@ -121,8 +121,8 @@ public class PlayerController : MonoBehaviour
         // meaningful direction.
         if (m_MoveDirection.sqrMagnitude < 0.001f) return;
         
-        var tv3Direction = new Vector3(m_MoveDirection.x, 0f, m_MoveDirection.y).normalized;
-        var targetRotation = Quaternion.LookRotation(tv3Direction);
+        var targetDirection = new Vector3(m_MoveDirection.x, 0f, m_MoveDirection.y).normalized;
+        var targetRotation = Quaternion.LookRotation(targetDirection);
         // The turn per step is capped at RotationSpeed degrees per second times the fixed step.
         var interp = Quaternion.RotateTowards(
             m_Rigidbody.rotation,

@@ -29,11 +29,11 @@ public class RandomBoundsPositionProvider : IPositionProvider
         return Vector3.zero;
     }
     
-    private bool EvaluateNavMeshPosition(Vector3 mousehitPos, out Vector3 pointOnMesh)
+    private bool EvaluateNavMeshPosition(Vector3 position, out Vector3 pointOnMesh)
     {
         // The 15-unit search radius limits how far from the sampled point a NavMesh point can be
         // accepted.
-        if (NavMesh.SamplePosition(mousehitPos, out var hit, 15f, NavMesh.AllAreas))
+        if (NavMesh.SamplePosition(position, out var hit, 15f, NavMesh.AllAreas))
         {
             pointOnMesh = hit.position;
             return true;
