@@ -51,8 +51,7 @@ public class ScriptBoardUI : MonoBehaviour
     {
         get
         {
-            var h = _rectTransform.rect.height;
-            return h / secondsVisible;
+            return _rectTransform.rect.height / secondsVisible;
         }
     }
 

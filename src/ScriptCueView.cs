@@ -79,17 +79,13 @@ public class ScriptCueView : MonoBehaviour
             float iconH = iconRect.rect.height;
             float pivotY = iconRect.pivot.y;
 
-            // bar top/bottom across the bar, not lane
-            float barTopY = yTop;
-            float barBottomY = yBottom;
-
             // padding from each edge so icon never overlaps borders or label
-            float padY = Mathf.Clamp((barTopY - barBottomY - iconH) * 0.5f, 0f, iconVerticalPadding);
+            float padY = Mathf.Clamp((yTop - yBottom - iconH) * 0.5f, 0f, iconVerticalPadding);
 
             // entrance pin stays near bottom, but never inside the top edge zone
-            float maxPinY = Mathf.Min(barTopY, topLineY) - padY - (1f - pivotY) * iconH;
+            float maxPinY = Mathf.Min(yTop, topLineY) - padY - (1f - pivotY) * iconH;
             // Pivot terms turn edge limits into anchored positions for any icon pivot.
-            float minPinY = barBottomY + padY + (pivotY) * iconH;
+            float minPinY = yBottom + padY + pivotY * iconH;
 
             // Min keeps the icon at the bottom limit, and below the top line while the bar
             // crosses it; when the limits cross, the top limit wins.

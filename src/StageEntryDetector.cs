@@ -37,7 +37,7 @@ public class StageEntryDetector : MonoBehaviour
     /// </summary>
     private void OnTriggerEnter(Collider other)
     {
-        if (!other.CompareTag("KID"))
+        if (!other.CompareTag(KidController.KID_TAG))
             return;
 
         var kidController = other.GetComponentInParent<KidController>();
