@@ -13,7 +13,7 @@ public class JobTests
     private static Color Fill(ScriptCueView view) => Play.Child(view, "Fill").GetComponent<Image>().color;
 
     [Fact]
-    public void J1_EnterWhilePromptShowsStartsTheLevelOnce()
+    public void EnterWhilePromptShowsStartsTheLevelOnce()
     {
         Level.Load();
         Engine.Step();
@@ -33,7 +33,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J2_BoardShowsCuesInLanesMovesThemUpAndRemovesThemOnceFailed()
+    public void BoardShowsCuesInLanesMovesThemUpAndRemovesThemOnceFailed()
     {
         Level level = Play.Start();
         Engine.Run(2.5f);
@@ -58,7 +58,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J3_MoveSpeedsUpFacesTheKeyAndStopsOnRelease()
+    public void MoveSpeedsUpFacesTheKeyAndStopsOnRelease()
     {
         Level level = Play.Start();
         float startX = Play.Player.position.x;
@@ -79,7 +79,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J4_GrabTheLoosePartThenReleaseItOntoAKid()
+    public void GrabTheLoosePartThenReleaseItOntoAKid()
     {
         Play.Start();
         CostumePart mask = Play.LooseMask;
@@ -102,7 +102,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J5_KidsSpawnInsideTheAreaThenWaitAndPatrolInsideIt()
+    public void KidsSpawnInsideTheAreaThenWaitAndPatrolInsideIt()
     {
         Level.Load();
         Engine.Run(0.1f);
@@ -126,7 +126,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J6_PushShovesTheKidAlongThePlayersFacingThenItPatrolsAgain()
+    public void PushShovesTheKidAlongThePlayersFacingThenItPatrolsAgain()
     {
         Play.Start();
         KidController kid = Play.KidInFrontOfPlayer(1.2f);
@@ -145,7 +145,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J7_TheSpaceHotkeyEntryScoresAgainstTheRunningCue()
+    public void TheSpaceHotkeyEntryScoresAgainstTheRunningCue()
     {
         Play.Start();
         Engine.Run(3.5f);
@@ -161,7 +161,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J7_AKidEnteringTheStageIsReportedOnceAndScored()
+    public void AKidEnteringTheStageIsReportedOnceAndScored()
     {
         Play.Start();
         Engine.Run(3.5f);
@@ -188,7 +188,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J8_LevelEndClosesTheCurtainAndReloadsAndBackspaceReloadsAtOnce()
+    public void LevelEndClosesTheCurtainAndReloadsAndBackspaceReloadsAtOnce()
     {
         Play.Start();
         Engine.Run(1f);
@@ -213,7 +213,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J9_OtherStrategiesGiveNavMeshPoints()
+    public void OtherStrategiesGiveNavMeshPoints()
     {
         Level.Load();
         var area = new Bounds(new Vector3(-2f, 1f, 0f), new Vector3(12f, 2f, 10f));
